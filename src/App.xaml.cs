@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace valvonix
+{
+    public partial class App : Application
+    {
+    }
+}
