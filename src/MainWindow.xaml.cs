@@ -253,15 +253,10 @@ namespace valvonix
                 UpdateExpression(); // Update the calculation expression of the window.
 
                 // input can be empty when a repeated operator or a '.' after ')' was discarded. In
-                // that case lastChar is reset to '\0' even though the expression still ends with
-                // the earlier character.
+                // that case lastChar keeps the character that the expression still ends with.
                 if (input.Length > 0 && !input.Equals(""))
                 {
                     lastChar = input[input.Length - 1];
-                }
-                else
-                {
-                    lastChar = '\0'; // Reset lastChar if input is empty
                 }
             }
         }
