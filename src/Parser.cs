@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace valvonix
 {
@@ -35,14 +36,17 @@ namespace valvonix
 
             Tokenize(); // Splitting the expression into tokens.
 
-            // When the parentheses are unbalanced, no calculation is done and the result stays 0,
-            // with message explaining the problem.
+            // When the parentheses are unbalanced or empty, or a number is invalid, no calculation
+            // is done and the result stays 0, with message explaining the problem.
             if (Check()) // Checking for possible errors. If none found:
             {
                 Identify(); // Identifying each token.
 
-                // Calculating the result.
-                result = Calculate(idTokens, nPar);
+                if (message.Equals("")) // In case Identify found no invalid number:
+                {
+                    // Calculating the result, rounded to three decimals once the whole expression is done.
+                    result = Math.Round(Calculate(idTokens, nPar), 3);
+                }
             }
 
             return result; // Returning the calculated result.
@@ -72,6 +76,13 @@ namespace valvonix
                         tokens.Add(currentNumber); // Add the number to the tokens.
                     }
                 }
+                // A '+' or '-' with nothing before it, or straight after an operator or '(', has no
+                // left operand: it is the sign of the number that follows, so 5*-3 gives -15.
+                else if ((currentChar == '+' || currentChar == '-') && currentNumber.Equals("")
+                    && (tokens.Count == 0 || "+-*/(".Contains(tokens[tokens.Count - 1]))) // In case the character is a sign:
+                {
+                    currentNumber += currentChar; // Starting the number string with its sign.
+                }
                 else if (Operators.Contains(currentChar)) // In case the character is an operator:
                 {
                     if (!currentNumber.Equals("")) // Checking if a number string has already been formed.
@@ -85,6 +96,13 @@ namespace valvonix
                 }
                 else if (Parentheses.Contains(currentChar)) // In case the character is a parenthesis:
                 {
+                    if (currentNumber.Equals("+") || currentNumber.Equals("-")) // In case the number string is only a sign, such as in 5*-(2):
+                    {
+                        tokens.Add(currentNumber + "1"); // Adding the sign as a factor of 1 or -1.
+                        tokens.Add("*"); // Adding the multiplication of that factor by the parenthesis.
+                        currentNumber = ""; // And clearing the number string, as the sign has been used.
+                    }
+
                     if (!currentNumber.Equals("")) // Checking if a number string has already been formed.
                     {
                         tokens.Add(currentNumber); // Adding the number string to the tokens.
@@ -101,7 +119,8 @@ namespace valvonix
         private bool Check() // Function to check if any checked errors were found in the expression.
         {
             int countOPar = 0; // Counter to keep track of the number of opening parentheses, to check if any mis-closings have occurred.
-            int countCPar = 0; // Counter to keep track of the number of closing parentheses, to check if any mis-closings have occurred.
+            int countCPar = 0; // Counter to keep track of the number of closing parentheses that close an opening one, to check if any mis-closings have occurred.
+            int countNoOPar = 0; // Counter to keep track of the number of closing parentheses that come with no opening one still open.
             bool check = false; // Boolean to be returned after checking the expression for errors. Defaults to `false`.
 
             foreach (String token in tokens) // For each token:
@@ -112,20 +131,32 @@ namespace valvonix
                 }
                 else if (token.Equals(")")) // In case the token is a closing parenthesis:
                 {
-                    countCPar++; // Incrementing the counter for closing parentheses.
+                    if (countCPar < countOPar) // In case an opening parenthesis is still open:
+                    {
+                        countCPar++; // Incrementing the counter for closing parentheses.
+                    }
+                    else // In case no opening parenthesis is open, so a '(' is missing before it:
+                    {
+                        countNoOPar++; // Incrementing the counter for closing parentheses with no opening one.
+                    }
                 }
             }
 
-            // Only the totals are compared, so ")(" passes this check even though the order is
-            // wrong.
-            if (countOPar != countCPar) // In case both counters don't have the same amount:
+            // A ')' that comes before its '(' counts as missing one, so ")(" fails this check
+            // with two parentheses missing even though the totals are the same.
+            if (countOPar != countCPar || countNoOPar > 0) // In case both counters don't have the same amount, or a ')' had no '(':
             {
                 // For example, "((1)" has one more '(' than ')', so the message reads "1
                 // parenthese(s) missing."
-                message = Math.Abs(countOPar - countCPar) + " parenthese(s) missing."; // Setting the error message.
+                message = (Math.Abs(countOPar - countCPar) + countNoOPar) + " parenthese(s) missing."; // Setting the error message.
                 check = false; // Returning 'false' as the check isn't successful.
             }
-            else // In case both counters are the same:
+            else if (String.Concat(tokens).Contains("()")) // In case a pair of parentheses holds nothing to calculate:
+            {
+                message = "Empty parentheses."; // Setting the error message.
+                check = false; // Returning 'false' as the check isn't successful.
+            }
+            else // In case both counters are the same and no pair is empty:
             {
                 check = true; // Returning 'true' as the check is successful.
             }
@@ -140,14 +171,15 @@ namespace valvonix
             {
                 double num; // Variable to store the numeric value in case the token is a number.
 
-                // A token that TryParse rejects is left out of idTokens altogether, so the
-                // following stages never see it.
-                if (Double.TryParse(token, out num)) // In case the token is a number:
+                // The expression always writes numbers with a '.', so they are read with the
+                // invariant culture, and then stored as the current culture writes them, which is
+                // how Calculate reads them back.
+                if (Double.TryParse(token, CultureInfo.InvariantCulture, out num)) // In case the token is a number:
                 {
                     var idToken = new List<String> // An identification tuple is created.
                     {
                         "NUMBER", // Storing the information that the token is a number.
-                        token // Storing the token itself.
+                        num.ToString() // Storing the number the token holds.
                     };
 
                     idTokens.Add(idToken); // The tuple is added to the `idTokens` list.
@@ -186,6 +218,10 @@ namespace valvonix
                     };
 
                     idTokens.Add(idToken);
+                }
+                else // In case the token is a number that TryParse rejects, such as "1.2.3":
+                {
+                    message = "Invalid number: " + token; // Setting the error message.
                 }
             }
         }
@@ -319,10 +355,9 @@ namespace valvonix
                 }
             }
 
-            // Rounding to three decimals happens here at every level, so the result of each
-            // parenthesised group is rounded before it is used outside it. For example, (1/3)*3
-            // gives 0.333*3 = 0.999.
-            return Math.Round(Double.Parse(idT[0][1]), 3); // Returning the only token left, as it has the result of the whole expression.
+            // No rounding is done here, so the result of a parenthesised group is used outside it
+            // in full. For example, (1/3)*3 gives 1; Parse rounds only the final result.
+            return Double.Parse(idT[0][1]); // Returning the only token left, as it has the result of the whole expression.
         }
 
 

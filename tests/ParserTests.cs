@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 namespace valvonix.Tests
@@ -27,24 +28,51 @@ namespace valvonix.Tests
             Assert.Equal(21, new Parser().Parse("((1+2)*(3+4))")); // Checking the result of the nested groups.
         }
 
-        // Unbalanced parentheses give 0 and a message; a good expression leaves the message empty.
-        [Fact]
-        public void Parse_ReportsMissingParentheses()
+        // An expression that cannot be calculated gives 0 and a message; a good one leaves the message empty.
+        [Theory]
+        [InlineData("((1", 0, "2 parenthese(s) missing.")]
+        [InlineData("1)*(2", 0, "2 parenthese(s) missing.")]
+        [InlineData("5+()", 0, "Empty parentheses.")]
+        [InlineData("1.2.3", 0, "Invalid number: 1.2.3")]
+        [InlineData("1+1", 2, "")]
+        public void Parse_ReportsExpressionsItCannotCalculate(string expression, double expected, string expectedMessage)
         {
-            Parser parser = new(); // Parser whose message is read after the bad expression.
-            Assert.Equal(0, parser.Parse("((1")); // Checking that no calculation was done.
-            Assert.Equal("2 parenthese(s) missing.", parser.message); // Checking the message.
-
-            Parser goodParser = new(); // Parser whose message is read after the good expression.
-            goodParser.Parse("1+1"); // Evaluating a balanced expression.
-            Assert.Equal("", goodParser.message); // Checking that no message was set.
+            Parser parser = new(); // Parser whose message is read after the expression.
+            Assert.Equal(expected, parser.Parse(expression)); // Checking the result.
+            Assert.Equal(expectedMessage, parser.message); // Checking the message.
         }
 
-        // Each level is rounded to three decimals before it is used outside its parentheses.
-        [Fact]
-        public void Parse_RoundsEachLevelToThreeDecimals()
+        // A '-' with no left operand is the sign of what follows it, a number or a parenthesis.
+        [Theory]
+        [InlineData("5*-3", -15)]
+        [InlineData("2*-(1+2)", -6)]
+        public void Parse_ReadsSigns(string expression, double expected)
         {
-            Assert.Equal(0.999, new Parser().Parse("(1/3)*3")); // Checking the rounded inner result.
+            Assert.Equal(expected, new Parser().Parse(expression)); // Checking the result.
+        }
+
+        // Only the final result is rounded to three decimals, not the result of each parenthesis.
+        [Fact]
+        public void Parse_RoundsOnlyTheFinalResult()
+        {
+            Assert.Equal(1, new Parser().Parse("(1/3)*3")); // Checking that the inner result was used in full.
+            Assert.Equal(0.667, new Parser().Parse("2/3")); // Checking the rounded final result.
+        }
+
+        // The expression writes numbers with a '.', whatever decimal mark the culture uses.
+        [Fact]
+        public void Parse_ReadsDecimalPointUnderCommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture; // Culture to restore after the test.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // Using a culture whose decimal mark is a comma.
+            try
+            {
+                Assert.Equal(3, new Parser().Parse("1.5*2")); // Checking that 1.5 is read as one and a half.
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture; // Restoring the culture.
+            }
         }
     }
 }
