@@ -153,8 +153,8 @@ namespace valvonix
                 }
 
                 // "2(" is stored as "2*(" because Parser has no implicit multiplication. For
-                // example, 2(3) evaluates to 6.
-                if (input.Equals("(") && (char.IsDigit(lastChar))) // In case the input is an opening parentheses and the last character is a digit:
+                // example, 2(3) evaluates to 6, and so does 2.(3).
+                if (input.Equals("(") && (char.IsDigit(lastChar) || lastChar == '.')) // In case the input is an opening parentheses and the last character is a digit or a decimal point:
                 {
                     input = "*" + input; // Turning it into an implicit multiplication.
                 }
@@ -176,6 +176,20 @@ namespace valvonix
                 if (input.Equals(".") && lastChar == ')') // In case the input is a decimal point and the last character is a closing parentheses:
                 {
                     input = ""; // Erasing the new character.
+                }
+
+                // A second decimal point in the number being typed would make it invalid, so it is
+                // dropped as well.
+                if (input.Equals(".") && char.IsDigit(lastChar) && expression.Split('+', '-', '*', '/', '(', ')').Last().Contains('.')) // In case the input is a decimal point and the current number already has one:
+                {
+                    input = ""; // Erasing the new character.
+                }
+
+                // A ')' straight after an operator would leave that operator with no right operand,
+                // so a 0 is put in front, as Parse does for a trailing operator.
+                if (input.Equals(")") && "+-*/".Contains(lastChar)) // In case the input is a closing parentheses and the last character is an operator:
+                {
+                    input = "0" + input; // Adding 0 before the closing parentheses.
                 }
 
                 #endregion
@@ -219,6 +233,10 @@ namespace valvonix
                     {
                         input = ""; // The new character `/` is cleared, as it would generate an operation error.
                     }
+                    else if (input.Equals(".") && (lastChar == '.')) // In case the new input is a `.` and the last character is a `.` as well...
+                    {
+                        input = ""; // The new character `.` is cleared, as a number holds only one decimal point.
+                    }
                     else if (input.Equals("*") && (lastChar == '/')) // In case the new input is a `*` and the last character is a `/`...
                     {
                         RemoveLastCharacter(); // The last character is removed, as `/*` can be eliminated for the `*` can be used by itself.
@@ -228,6 +246,10 @@ namespace valvonix
                     {
                         RemoveLastCharacter(); // The last character is removed, as `*/` can be eliminated for the `/` can be used by itself.
                         input = "/"; // The new character `/` is conserved, so it can be used as the new character.
+                    }
+                    else if (input.Equals("-") && (lastChar == '*' || lastChar == '/')) // In case the new input is a `-` and the last character is a `*` or a `/`...
+                    {
+                        input = "-"; // The new character `-` is conserved as the sign of the next number, as Parser reads 5*-3 as 5 times -3.
                     }
                     else // In case a new operator (as the last check for valid operator input) is pressed while the last character input is invalid:
                     {
@@ -272,6 +294,7 @@ namespace valvonix
                 if (lastChar == '+' || lastChar == '-' || lastChar == '*' || lastChar == '/') // In case the user reaches "Enter" or "=" with the last character being an operator:
                 {
                     expression += "0"; // Adding a trailing 0 to keep the expression valid.
+                    lastChar = '0'; // Updating the last character, as the expression now ends with the 0.
                     UpdateExpression(); // Update the calculation expression of the window.
                 }
 
