@@ -274,8 +274,9 @@ namespace valvonix
 
                 UpdateExpression(); // Update the calculation expression of the window.
 
-                // input can be empty when a repeated operator or a '.' after ')' was discarded. In
-                // that case lastChar keeps the character that the expression still ends with.
+                // input can be empty when a repeated operator, a '.' after ')' or a second '.' in a
+                // number was discarded. In that case lastChar keeps the character that the
+                // expression still ends with.
                 if (input.Length > 0 && !input.Equals(""))
                 {
                     lastChar = input[input.Length - 1];
