@@ -261,21 +261,14 @@ namespace valvonix
 
                 #endregion
 
-                if (expression.Equals("")) // In case the calculation expression is empty:
-                {
-                    expression = input; // Adding the new character to the calculation expression. No checking needed, as it's only reached when calculating.
-                }
-                else // In case the expression already has more than one character:
-                {
-                    expression += input;
-                }
+                expression += input; // Adding the new character to the calculation expression.
 
                 UpdateExpression(); // Update the calculation expression of the window.
 
                 // input can be empty when a repeated operator, a '.' after ')' or a second '.' in a
                 // number was discarded. In that case lastChar keeps the character that the
                 // expression still ends with.
-                if (input.Length > 0 && !input.Equals(""))
+                if (input.Length > 0)
                 {
                     lastChar = input[input.Length - 1];
                 }
